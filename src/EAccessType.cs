@@ -1,0 +1,9 @@
+using System;
+namespace Intel.DAL.Services.DfxHooks
+{
+    [Serializable]
+    public enum EAccessType
+    {
+        RW, RO, WO, RT
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+namespace Intel.DAL.Services.DfxHooks
+{
+    [Serializable]
+    public enum EDependencyType
+    {
+        Excludes,
+        Precedes,
+        Succeeds
+    }
+}

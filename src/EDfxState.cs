@@ -1,0 +1,12 @@
+using System;
+namespace Intel.DAL.Services.DfxHooks
+{
+    [Serializable]
+    public enum EDfxState
+    {
+        Unloaded,
+        Requested,
+        Loaded,
+        Released
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+namespace Intel.DAL.Services.DfxHooks
+{
+    [Serializable]
+    public enum EGlobalLoadPosition
+    {
+        empty,
+        SetupEpilogue,
+        SetupPrologue
+    }
+}
