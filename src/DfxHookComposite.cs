@@ -19,22 +19,19 @@ namespace Intel.DAL.Services.DfxHooks
             Current = dfxHookNode;
         }
 
-        /// <summary>
-        /// This constructor leaves the state object null, so the _request, _load, _release and
-        /// _unload calls fail on an instance built this way.
-        /// </summary>
         public DfxHookComposite()
         {
+            _oState = new DfxStates(this);
             Current = new DfxHookNode();
         }
 
         /// <summary>
-        /// Shares both the node and the state object with the source, so the two cursors edit the
-        /// same tree but move independently.
+        /// Shares the node with the source, so the two cursors edit the same tree but move
+        /// independently; each has its own state object bound to itself.
         /// </summary>
         internal DfxHookComposite(DfxHookComposite copy)
         {
-            _oState = copy._oState;
+            _oState = new DfxStates(this);
             Current = copy.Current;
         }
 

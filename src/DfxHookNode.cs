@@ -259,7 +259,7 @@ namespace Intel.DAL.Services.DfxHooks
 
         /// <summary>
         /// A node allows at most one enable parameter; adding one marks the node as an enable node.
-        /// Names are compared case-sensitively here, while the Parameters dictionary ignores case.
+        /// Names are compared ignoring case, as the Parameters dictionary does.
         /// </summary>
         public void AddParameter(DfxParameter dfxParameter)
         {
@@ -355,7 +355,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             foreach (DfxParameter dfxParam in _oParameters)
             {
-                if (parameterName == dfxParam.Name)
+                if (string.Equals(parameterName, dfxParam.Name, StringComparison.OrdinalIgnoreCase))
                     return true;
             }
             return false;

@@ -107,10 +107,6 @@ namespace Intel.DAL.Services.DfxHooks
             }
         }
         
-        /// <summary>
-        /// The setter ignores its argument and stores the current Value instead; MaxValue works the
-        /// same way.
-        /// </summary>
         public DfxValue MinValue
         {
             get
@@ -119,7 +115,7 @@ namespace Intel.DAL.Services.DfxHooks
             }
             set
             {
-                _oMinValue = (DfxValue)this.Value;
+                _oMinValue = value;
             }
         }
 
@@ -131,7 +127,7 @@ namespace Intel.DAL.Services.DfxHooks
             }
             set
             {
-                _oMaxValue = (DfxValue)this.Value;
+                _oMaxValue = value;
             }
         }
 
@@ -166,9 +162,6 @@ namespace Intel.DAL.Services.DfxHooks
             get { return _tags; }
         }
 
-        /// <summary>
-        /// The setter ignores what it is given; use AddCall to change the list.
-        /// </summary>
         public List<DfxCall> Calls
         {
             get
@@ -177,6 +170,7 @@ namespace Intel.DAL.Services.DfxHooks
             }
             set
             {
+                _oCalls = value;
             }
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Runtime.Serialization.Formatters.Binary;
 using Intel.DAL.Services.TargetTopology;
 using System.Runtime.Serialization;
@@ -1289,11 +1291,8 @@ namespace Intel.DAL.Services.DfxHooks
             dType = Type.GetType("System.Int32");
             oParameter.ProcParamPosition = (Int32)info.GetValue("ProcParamPosition", dType);
 
-            // "Sequence" is read here into ProcParamPosition, so it overwrites the value read from
-            // "ProcParamPosition" just above. The Sequence member itself is not assigned anywhere
-            // in this method.
             dType = Type.GetType("System.Int32");
-            oParameter.ProcParamPosition = (Int32)info.GetValue("Sequence", dType);
+            oParameter.Sequence = (Int32)info.GetValue("Sequence", dType);
 
             //cast the static type first
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
@@ -1739,4 +1738,331 @@ namespace Intel.DAL.Services.DfxHooks
         }
     }
 
+    #region DfxService
+    /// <summary>
+    /// The DFx-hooks service. The debug layer creates it with the root of the hook tree and the
+    /// resources, and calls it; the hooks are every node below the root, not the root itself.
+    /// </summary>
+    public class DfxService : DalMarshalByRef, IServiceDfxHooks
+    {
+        private static readonly ILog s_logger = LogManager.GetLogger(typeof(DfxService));
+
+        private readonly IDfxHook _oRoot;
+        private readonly DfxResourceCollection _oResources;
+        private readonly List<Action<string>> _oNotifiers = new List<Action<string>>();
+
+        public DfxService(IDfxHook root, DfxResourceCollection resources)
+        {
+            _oRoot = root;
+            _oResources = resources;
+        }
+
+        #region State model
+        /// <summary>
+        /// Each transition is the hook's own, so DfxStates' table decides the new state; the event
+        /// is published either way.
+        /// </summary>
+        public void RequestDfxHook(IDfxHook dfxHook)
+        {
+            dfxHook._request();
+            PublishHookEvent(dfxHook.Path, "request");
+        }
+
+        public void ReleaseDfxHook(IDfxHook dfxHook)
+        {
+            dfxHook._release();
+            PublishHookEvent(dfxHook.Path, "release");
+        }
+
+        public void LoadDfxHook(IDfxHook dfxHook)
+        {
+            dfxHook._load();
+            PublishHookEvent(dfxHook.Path, "load");
+        }
+
+        public void UnloadDfxHook(IDfxHook dfxHook)
+        {
+            dfxHook._unload();
+            PublishHookEvent(dfxHook.Path, "unload");
+        }
+
+        /// <summary>
+        /// Loads every loaded hook again, as after a target reset.
+        /// </summary>
+        public void ReloadHooks()
+        {
+            foreach (IDfxHook oHook in GetHooksByState(EDfxState.Loaded))
+            {
+                LoadDfxHook(oHook);
+            }
+        }
+
+        public void Subscribe(Action<string> notifier)
+        {
+            _oNotifiers.Add(notifier);
+        }
+
+        /// <summary>
+        /// Every subscriber gets "path: action", for example "root.a: load".
+        /// </summary>
+        public void PublishHookEvent(string HookPath, string action)
+        {
+            string strEvent = HookPath + ": " + action;
+            s_logger.Debug(strEvent);
+            foreach (Action<string> oNotifier in _oNotifiers)
+            {
+                oNotifier(strEvent);
+            }
+        }
+        #endregion
+
+        #region Enable state
+        public void UpdateHooksEnableState(IDfxHook dfxHook, bool bUpdateTrueOrFalse)
+        {
+            dfxHook.Enabled = bUpdateTrueOrFalse;
+            foreach (IDfxHook oHook in FindAllNodesFromParent(dfxHook))
+            {
+                oHook.Enabled = bUpdateTrueOrFalse;
+            }
+        }
+
+        /// <summary>
+        /// Gives every hook below the hook's own Enabled, and returns it.
+        /// </summary>
+        public bool UpdateHooksToTrueOrFalse(IDfxHook oDfxHook)
+        {
+            UpdateHooksEnableState(oDfxHook, oDfxHook.Enabled);
+            return oDfxHook.Enabled;
+        }
+        #endregion
+
+        #region Queries
+        public List<IDfxHook> GetHooksByState(EDfxState eDfxState)
+        {
+            return GetHooksByPredicate("_findalldown(state=" + eDfxState + ")");
+        }
+
+        public List<IDfxHook> GetHooksByClass(EClass eClass)
+        {
+            return FindAllNodesFromParent(_oRoot).FindAll(oHook => _IsOfClass(oHook, eClass));
+        }
+
+        public List<IDfxHook> GetHooksByClassAndState(EClass eClass, EDfxState dfxState)
+        {
+            return GetHooksByState(dfxState).FindAll(oHook => _IsOfClass(oHook, eClass));
+        }
+
+        public List<IDfxHook> GetDfxHooksByName(string strHookName)
+        {
+            return FindAllNodesFromParent(_oRoot).FindAll(oHook => oHook.Name == strHookName);
+        }
+
+        /// <summary>
+        /// The path is read as the SNL type= term reads it, so "root.a*" finds root.a and below.
+        /// </summary>
+        public List<IDfxHook> GetHooksByPath(string strHookPath)
+        {
+            return GetHooksByPredicate("_findalldown(type=" + strHookPath + ")");
+        }
+
+        public List<IDfxHook> GetHooksByPredicate(string strPredicate)
+        {
+            return _oRoot.Select(strPredicate);
+        }
+
+        /// <summary>
+        /// Ids are compared ignoring case; hooks with no Id are passed over. Null when none has it.
+        /// </summary>
+        public IDfxHook GetHookById(string strHookId)
+        {
+            return FindAllNodesFromParent(_oRoot).Find(oHook => oHook.Id != null && oHook.Id.Equals(strHookId, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public List<IDfxHook> GetHooksByNode(Node deviceNode)
+        {
+            return FindAllNodesFromParent(_oRoot).FindAll(oHook => oHook.LNodeReference == deviceNode);
+        }
+
+        public List<IDfxHook> FindAllNodesFromParent(IDfxHook currentNode)
+        {
+            return currentNode.Select("_findalldown(name=*)");
+        }
+
+        /// <summary>
+        /// Null when no hook has that path.
+        /// </summary>
+        public IDfxHook Find(string strHookPath)
+        {
+            return FindAllNodesFromParent(_oRoot).Find(oHook => oHook.Path == strHookPath);
+        }
+
+        /// <summary>
+        /// The hooks of that class (ALL: any) that are bound to a target node.
+        /// </summary>
+        public List<IDfxHook> GetSupportedDfxHooks(EClass eClass)
+        {
+            return GetHooksByClass(eClass).FindAll(oHook => oHook.LNodeReference != null);
+        }
+
+        /// <summary>
+        /// The hooks whose Type, read as a regular expression, matches the node's name.
+        /// </summary>
+        public List<IDfxHook> GetSupportedDfxHooks(Node deviceNode)
+        {
+            return FindAllNodesFromParent(_oRoot).FindAll(oHook =>
+            {
+                string strType = ((DfxHookComposite)oHook).Current.Type;
+                return strType != null && EvaluateRegularExpression(deviceNode.Name, strType);
+            });
+        }
+
+        public bool EvaluateRegularExpression(string strDevice, string strCondition)
+        {
+            return Regex.IsMatch(strDevice, strCondition);
+        }
+
+        private static bool _IsOfClass(IDfxHook oHook, EClass eClass)
+        {
+            return eClass == EClass.ALL || oHook.Class == eClass;
+        }
+        #endregion
+
+        #region Save and restore
+        public byte[] SerializeHooks()
+        {
+            return _SerializeHooks(FindAllNodesFromParent(_oRoot));
+        }
+
+        public byte[] SerializeHooks(string DfxHook)
+        {
+            return _SerializeHooks(FindAllNodesFromParent(_oRoot).FindAll(oHook => oHook.Path == DfxHook));
+        }
+
+        /// <summary>
+        /// Each hook read takes the hook of the tree with the same path: its Enabled and its
+        /// parameters' values. False when one of them is not in the tree; the others are still
+        /// applied.
+        /// </summary>
+        public bool ApplyHookValues(byte[] ai1BinaryData)
+        {
+            return _ApplyHookValues(_DeserializeHooks(ai1BinaryData), new List<IDfxHook>());
+        }
+
+        public void SaveDfxHooks(EClass eHookClass, EDfxState eHookState, string strFileName)
+        {
+            File.WriteAllBytes(strFileName, _SerializeHooks(GetHooksByClassAndState(eHookClass, eHookState)));
+        }
+
+        public void SaveDfxHooks(EClass eHookClass, string strFileName)
+        {
+            File.WriteAllBytes(strFileName, _SerializeHooks(GetHooksByClass(eHookClass)));
+        }
+
+        /// <summary>
+        /// Applies the values of the saved hooks of that class and state, and returns those hooks
+        /// of the tree.
+        /// </summary>
+        public List<IDfxHook> RestoreDfxHooks(EClass eHookClass, EDfxState eHookState, string strFileName)
+        {
+            return _RestoreDfxHooks(strFileName, oHook => _IsOfClass(oHook, eHookClass) && oHook.eDfxState == eHookState);
+        }
+
+        public List<IDfxHook> RestoreDfxHooks(EClass eHookClass, string strFileName)
+        {
+            return _RestoreDfxHooks(strFileName, oHook => _IsOfClass(oHook, eHookClass));
+        }
+
+        private List<IDfxHook> _RestoreDfxHooks(string strFileName, Predicate<IDfxHook> match)
+        {
+            List<IDfxHook> oRestored = new List<IDfxHook>();
+            _ApplyHookValues(_DeserializeHooks(File.ReadAllBytes(strFileName)).FindAll(match), oRestored);
+            return oRestored;
+        }
+
+        private bool _ApplyHookValues(List<IDfxHook> oSavedHooks, List<IDfxHook> oApplied)
+        {
+            bool bAllFound = true;
+            List<IDfxHook> oHooks = FindAllNodesFromParent(_oRoot);
+            foreach (IDfxHook oSaved in oSavedHooks)
+            {
+                IDfxHook oHook = oHooks.Find(oTreeHook => oTreeHook.Path == oSaved.Path);
+                if (oHook == null)
+                {
+                    s_logger.Warn("The hook " + oSaved.Path + " is not in the tree");
+                    bAllFound = false;
+                    continue;
+                }
+                oHook.Enabled = oSaved.Enabled;
+                SerializableDictionary<string, DfxParameter> oParameters = oHook.Parameters;
+                DfxParameter oParameter;
+                foreach (DfxParameter oSavedParameter in oSaved.Parameters.Values)
+                {
+                    if (oParameters.TryGetValue(oSavedParameter.Name, out oParameter))
+                        oParameter.Value = oSavedParameter.Value;
+                }
+                oApplied.Add(oHook);
+            }
+            return bAllFound;
+        }
+
+        /// <summary>
+        /// A BinaryFormatter with the six surrogates of the DfxHooks objects.
+        /// </summary>
+        private static BinaryFormatter _CreateFormatter()
+        {
+            StreamingContext oContext = new StreamingContext(StreamingContextStates.All);
+            SurrogateSelector oSelector = new SurrogateSelector();
+            oSelector.AddSurrogate(typeof(DfxParameter), oContext, new DfxParameterSurrogate());
+            oSelector.AddSurrogate(typeof(DfxValue), oContext, new DfxValueSurrogate());
+            oSelector.AddSurrogate(typeof(DfxCall), oContext, new DfxCallSurrogate());
+            oSelector.AddSurrogate(typeof(DfxParameterEnum), oContext, new DfxParameterEnumSurrogate());
+            oSelector.AddSurrogate(typeof(DfxResource), oContext, new DfxResourceSurrogate());
+            oSelector.AddSurrogate(typeof(DfxResourceCollection), oContext, new DfxResourceCollectionSurrogate());
+            return new BinaryFormatter(oSelector, oContext);
+        }
+
+        private static byte[] _SerializeHooks(List<IDfxHook> oHooks)
+        {
+            using (MemoryStream oStream = new MemoryStream())
+            {
+                _CreateFormatter().Serialize(oStream, oHooks);
+                return oStream.ToArray();
+            }
+        }
+
+        internal static List<IDfxHook> _DeserializeHooks(byte[] ai1BinaryData)
+        {
+            using (MemoryStream oStream = new MemoryStream(ai1BinaryData))
+            {
+                return (List<IDfxHook>)_CreateFormatter().Deserialize(oStream);
+            }
+        }
+        #endregion
+
+        #region Resources
+        public SerializableDictionary<string, DfxResource> GetResourcesDictionary()
+        {
+            return _oResources.Resources;
+        }
+
+        /// <summary>
+        /// Null when there is no resource of that name.
+        /// </summary>
+        public DfxResource GetResource(string strResourceName)
+        {
+            DfxResource oResource;
+            _oResources.Resources.TryGetValue(strResourceName, out oResource);
+            return oResource;
+        }
+
+        /// <summary>
+        /// The names that the collection gave a "_duplicated" suffix.
+        /// </summary>
+        public List<string> GetDuplicatedResources()
+        {
+            return _oResources.Resources.Keys.Where(strName => strName.Contains("_duplicated")).ToList();
+        }
+        #endregion
+    }
+    #endregion
 }

@@ -124,10 +124,10 @@ namespace Intel.DAL.Services.DfxHooks
                             // expanded.
                             if (arrSplitResult[1].Contains(@".")) arrSplitResult[1] = arrSplitResult[1].Replace(@".", "\\.");
                             
-                            // Replaces * with a pattern that allows any run of literal dots.
+                            // Replaces * with a pattern that allows any run of characters.
                             // Because the match is unanchored, "ab*" matches any name that
                             // contains "ab".
-                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", "([.])*");
+                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", ".*");
  
                             matchResult = Regex.Match(currentNode.Name, modifedSearchCriteria).Success;
                         }
@@ -140,7 +140,7 @@ namespace Intel.DAL.Services.DfxHooks
                         {
                             if (arrSplitResult[1].Contains(@".")) arrSplitResult[1] = arrSplitResult[1].Replace(@".", "\\.");
 
-                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", "([.])*");
+                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", ".*");
                             
                             matchResult = Regex.Match(currentNode.Path, modifedSearchCriteria).Success;
                         }
@@ -153,7 +153,7 @@ namespace Intel.DAL.Services.DfxHooks
                         {
                             if (arrSplitResult[1].Contains(@".")) arrSplitResult[1] = arrSplitResult[1].Replace(@".", "\\.");
 
-                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", "([.])*");
+                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", ".*");
 
                             matchResult = Regex.Match(currentNode.Id, modifedSearchCriteria).Success;
                         }
@@ -340,11 +340,11 @@ namespace Intel.DAL.Services.DfxHooks
                     // All Sibling
                     if ((child as DfxHookComposite).Current != (currentNode as DfxHookComposite).Current)
                     {
-                        // A matching sibling is added but the search does not return until
-                        // FindFirstDown runs. That call can add a second result, one from the
-                        // sibling's subtree.
                         if (CheckMatch(expr, child))
+                        {
                             matchList.Add(child);
+                            return;
+                        }
 
                         FindFirstDown(expr, matchList, child);
                         if (matchList.Count > 0) return;
