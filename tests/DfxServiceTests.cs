@@ -21,11 +21,6 @@ namespace Intel.DAL.Services.DfxHooks.Tests
             _oService.Subscribe(_oEvents.Add);
         }
 
-        private static string Paths(IEnumerable<IDfxHook> oHooks)
-        {
-            return string.Join(" ", oHooks.Select(oHook => oHook.Path));
-        }
-
         [Fact]
         public void TransitionsMoveTheLiveHookAndTellTheSubscribers()
         {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Xunit;
 using static Intel.DAL.Services.DfxHooks.Tests.HookTrees;
 
@@ -7,11 +6,6 @@ namespace Intel.DAL.Services.DfxHooks.Tests
 {
     public class HookTreeTests
     {
-        private static string Paths(System.Collections.Generic.IEnumerable<IDfxHook> oHooks)
-        {
-            return string.Join(" ", oHooks.Select(oHook => oHook.Path));
-        }
-
         [Fact]
         public void AddChildPrefixesPathsAndTheCursorMovesAroundTheTree()
         {

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Intel.DAL.Services.DfxHooks.Tests
 {
     /// <summary>
@@ -39,6 +42,11 @@ namespace Intel.DAL.Services.DfxHooks.Tests
             DfxParameter oParameter = new DfxParameter(strName, "Enum", "", "0", "", "", 3, "RW", "", null, strValue, null, 4);
             oParameter.AddEnum(strEnumType, oEnums);
             return oParameter;
+        }
+
+        internal static string Paths(IEnumerable<IDfxHook> oHooks)
+        {
+            return string.Join(" ", oHooks.Select(oHook => oHook.Path));
         }
 
         /// <summary>
