@@ -431,7 +431,8 @@ namespace Intel.DAL.Services.DfxHooks
                         }
                     }
                 }
-                return enumVal;
+                if (enumVal != "")
+                    return enumVal;
             }
             else if (Value.Enums.Type == EEnumType.BitData)
             {

@@ -445,16 +445,16 @@ namespace Intel.DAL.Services.DfxHooks
         {
             if (this.Type == EType.Enum)
             {
-                // "a|b" translates to the sum of the entry values. With a=1 and b=4 it gives "5",
-                // which equals the OR only while entries do not share bits. A part that is not a
-                // key throws KeyNotFoundException, and a non-decimal value throws FormatException.
+                // "a|b" translates to the OR of the entry values. With a=1 and b=4 it gives "5".
+                // A part that is not a key throws KeyNotFoundException, and a non-decimal value
+                // throws FormatException.
                 if (_oValue.Contains("|"))
                 {
                     var stringArray = _oValue.Split('|');
                     ulong lValue = 0;
                     foreach (var strVal in stringArray)
                     {
-                        lValue += ulong.Parse((string)_eEnums.Enums[strVal.Trim()]);
+                        lValue |= ulong.Parse((string)_eEnums.Enums[strVal.Trim()]);
                     }
                     return lValue.ToString();
                 }
@@ -891,8 +891,7 @@ namespace Intel.DAL.Services.DfxHooks
         internal String GetMnemonic(DfxValue value)
         {
             String strMemonic = "";
-            // uint.MaxValue marks "no hex input". A stored value equal to "4294967295" would
-            // therefore also match non-hex input.
+            // nW holds the parsed hex input; it is compared only when the input is hex.
             uint nW = uint.MaxValue;
 
             int nBase = 16;
@@ -908,7 +907,7 @@ namespace Intel.DAL.Services.DfxHooks
                 {
                     // Match is by exact decimal text. For example, input "0x10" matches a stored
                     // "16", but " 16" or "016" does not.
-                    if (oVal.Value.Value == value.Value || oVal.Value.Value == nW.ToString())
+                    if (oVal.Value.Value == value.Value || (value.Value.ToLower().Contains("x") && oVal.Value.Value == nW.ToString()))
                     {
                         strMemonic = oVal.Key;
                         break;
@@ -942,7 +941,7 @@ namespace Intel.DAL.Services.DfxHooks
             {
                 // Unlike GetMnemonic, this loop does not stop at the first match. The result is
                 // only whether any entry matched.
-                if (oVal.Value.Value == value.Value || oVal.Value.Value == nW.ToString())
+                if (oVal.Value.Value == value.Value || (value.Value.ToLower().Contains("x") && oVal.Value.Value == nW.ToString()))
                 {
                     bFound = true;
                 }
@@ -1131,9 +1130,7 @@ namespace Intel.DAL.Services.DfxHooks
             else
             {
                 // The shared empty DfxValue stands in for null members so that these entries are
-                // always present for the reader. The same instance is mutated to "0" further down
-                // for EnableValue, so every placeholder added before that point refers to the same
-                // object.
+                // always present for the reader. EnableValue gets its own "0" placeholder below.
                 info.AddValue("_oEnableValue", oTempDfxValue, oTempDfxValue.GetType());
             }
 
@@ -1142,10 +1139,7 @@ namespace Intel.DAL.Services.DfxHooks
                 info.AddValue("_oDefaultValue", oDParameter._oDefaultValue, oDParameter._oDefaultValue.GetType());
             }
 
-            if (oDParameter.DefaultValue != null)
-            {
-                info.AddValue("DefaultValue", oDParameter.DefaultValue, oDParameter.DefaultValue.GetType());
-            }
+            info.AddValue("DefaultValue", oDParameter.DefaultValue, typeof(DfxValue));
 
             if (oDParameter._oMaxValue != null)
             {
@@ -1229,6 +1223,7 @@ namespace Intel.DAL.Services.DfxHooks
             {
                 // EnableValue is substituted with a typeless DfxValue whose text is "0" when the
                 // parameter has none, so the reader always finds an "EnableValue" entry.
+                oTempDfxValue = new DfxValue();
                 oTempDfxValue.Value = "0";
                 info.AddValue("EnableValue", oTempDfxValue, oTempDfxValue.GetType());
             }
@@ -1241,19 +1236,13 @@ namespace Intel.DAL.Services.DfxHooks
 
             info.AddValue("ProcParamPosition", oDParameter.ProcParamPosition);
 
-            if (oDParameter.ReadValue != null)
-            {
-                info.AddValue("ReadValue", oDParameter.ReadValue, oDParameter.ReadValue.GetType());
-            }
+            info.AddValue("ReadValue", oDParameter.ReadValue, typeof(DfxValue));
 
             info.AddValue("Sequence", oDParameter.Sequence);
 
             info.AddValue("Type", oDParameter.Type);
 
-            if (oDParameter.Value != null)
-            {
-                info.AddValue("Value", oDParameter.Value, oDParameter.Value.GetType());
-            }
+            info.AddValue("Value", oDParameter.Value, typeof(DfxValue));
         }
 
         /// <summary>
@@ -1298,8 +1287,10 @@ namespace Intel.DAL.Services.DfxHooks
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
             oParameter._oDefaultValue = ((DfxValue)info.GetValue("_oDefaultValue", dType));
 
+            // A null entry is a value whose text is null; the field read above already holds it.
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
-            oParameter.DefaultValue = ((DfxValue)info.GetValue("DefaultValue", dType));
+            if (info.GetValue("DefaultValue", dType) != null)
+                oParameter.DefaultValue = ((DfxValue)info.GetValue("DefaultValue", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
             oParameter._oMaxValue = ((DfxValue)info.GetValue("_oMaxValue", dType));
@@ -1311,7 +1302,8 @@ namespace Intel.DAL.Services.DfxHooks
             oParameter._oValue = ((DfxValue)info.GetValue("_oValue", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
-            oParameter.Value = ((DfxValue)info.GetValue("Value", dType));
+            if (info.GetValue("Value", dType) != null)
+                oParameter.Value = ((DfxValue)info.GetValue("Value", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
             oParameter._oEnableValue = ((DfxValue)info.GetValue("_oEnableValue", dType));
@@ -1320,7 +1312,8 @@ namespace Intel.DAL.Services.DfxHooks
             oParameter._oReadValue = ((DfxValue)info.GetValue("_oReadValue", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
-            oParameter.ReadValue = ((DfxValue)info.GetValue("ReadValue", dType));
+            if (info.GetValue("ReadValue", dType) != null)
+                oParameter.ReadValue = ((DfxValue)info.GetValue("ReadValue", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.EType");
             oParameter.Type = ((EType)info.GetValue("Type", dType));
@@ -1354,9 +1347,8 @@ namespace Intel.DAL.Services.DfxHooks
             }
             else
             {
-                // A null Value is written as the literal text "null". SetObjectData reads it back
-                // as that string, not as null, so a null Value does not survive a round trip.
-                info.AddValue("Value", "null");
+                // A null Value is written as null, and GetString reads it back as null.
+                info.AddValue("Value", (string)null);
             }
 
 
@@ -1467,32 +1459,14 @@ namespace Intel.DAL.Services.DfxHooks
         {
             DfxCall oCall = (DfxCall)obj;
 
-            if (oCall.Builder != null)
-            {
-                info.AddValue("Builder", oCall.Builder);
-            }
+            info.AddValue("Builder", oCall.Builder);
 
-            if (oCall.Length != null)
-            {
-                info.AddValue("Length", oCall.Length);
-            }
-            if (oCall.Name != null)
-            {
-                info.AddValue("Name", oCall.Name);
-            }
-            if (oCall.ResourceName != null)
-            {
-                info.AddValue("ResourceName", oCall.ResourceName);
-            }
+            info.AddValue("Length", oCall.Length);
+            info.AddValue("Name", oCall.Name);
+            info.AddValue("ResourceName", oCall.ResourceName);
             info.AddValue("Scope", oCall.Scope);
-            if (oCall.Start != null)
-            {
-                info.AddValue("Start", oCall.Start);
-            }
-            if (oCall.Value != null)
-            {
-                info.AddValue("Value", oCall.Value);
-            }
+            info.AddValue("Start", oCall.Start);
+            info.AddValue("Value", oCall.Value);
         }
 
         /// <summary>
@@ -1509,9 +1483,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             DfxCall oCall = (DfxCall)obj;
 
-            // Builder, Length, Name, ResourceName, Start and Value are added in GetObjectData only
-            // when non-null. GetString throws for a missing entry, so a DfxCall with any of these
-            // null does not deserialize.
+            // GetObjectData adds every entry, null ones too, so GetString finds each of them.
             oCall.Builder = info.GetString("Builder");
 
             oCall.Length = info.GetString("Length");
@@ -1623,36 +1595,15 @@ namespace Intel.DAL.Services.DfxHooks
         {
             DfxResource oResource = (DfxResource)obj;
 
-            if (oResource.Builder != null)
-            {
-                info.AddValue("Builder", oResource.Builder, oResource.Builder.GetType());
-            }
+            info.AddValue("Builder", oResource.Builder, typeof(string));
 
-            if (oResource.Name != null)
-            {
-                info.AddValue("Name", oResource.Name, oResource.Name.GetType());
-            }
+            info.AddValue("Name", oResource.Name, typeof(string));
 
-            if (oResource.ReadOperation != null)
-            {
-                info.AddValue("ReadOperation", oResource.ReadOperation, oResource.ReadOperation.GetType());
-            }
-            if (oResource.Size != null)
-            {
-                info.AddValue("Size", oResource.Size, oResource.Size.GetType());
-            }
-            if (oResource.Snl != null)
-            {
-                info.AddValue("Snl", oResource.Snl, oResource.Snl.GetType());
-            }
-            if (oResource.Value != null)
-            {
-                info.AddValue("Value", oResource.Value, ((object)oResource.Value).GetType());
-            }
-            if (oResource.WriteOperation != null)
-            {
-                info.AddValue("WriteOperation", oResource.WriteOperation, oResource.WriteOperation.GetType());
-            }
+            info.AddValue("ReadOperation", oResource.ReadOperation, typeof(string));
+            info.AddValue("Size", oResource.Size, typeof(string));
+            info.AddValue("Snl", oResource.Snl, typeof(string));
+            info.AddValue("Value", oResource.Value, typeof(BitData));
+            info.AddValue("WriteOperation", oResource.WriteOperation, typeof(string));
         }
 
         /// <summary>
@@ -1669,8 +1620,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             DfxResource oResource = (DfxResource)obj;
 
-            // Every entry read here is conditional on non-null in GetObjectData. A resource with,
-            // for example, a null Snl or Value throws on deserialization.
+            // GetObjectData adds every entry read here, null ones too.
             oResource.Builder = info.GetString("Builder");
 
             oResource.Name = info.GetString("Name");
@@ -2008,7 +1958,7 @@ namespace Intel.DAL.Services.DfxHooks
         /// <summary>
         /// A BinaryFormatter with the six surrogates of the DfxHooks objects.
         /// </summary>
-        private static BinaryFormatter _CreateFormatter()
+        internal static BinaryFormatter _CreateFormatter()
         {
             StreamingContext oContext = new StreamingContext(StreamingContextStates.All);
             SurrogateSelector oSelector = new SurrogateSelector();

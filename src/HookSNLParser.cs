@@ -125,9 +125,9 @@ namespace Intel.DAL.Services.DfxHooks
                             if (arrSplitResult[1].Contains(@".")) arrSplitResult[1] = arrSplitResult[1].Replace(@".", "\\.");
                             
                             // Replaces * with a pattern that allows any run of characters.
-                            // Because the match is unanchored, "ab*" matches any name that
-                            // contains "ab".
-                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", ".*");
+                            // The match is anchored, so "ab*" matches only names starting with
+                            // "ab".
+                            string modifedSearchCriteria = "^" + arrSplitResult[1].Replace(@"*", ".*") + "$";
  
                             matchResult = Regex.Match(currentNode.Name, modifedSearchCriteria).Success;
                         }
@@ -140,7 +140,7 @@ namespace Intel.DAL.Services.DfxHooks
                         {
                             if (arrSplitResult[1].Contains(@".")) arrSplitResult[1] = arrSplitResult[1].Replace(@".", "\\.");
 
-                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", ".*");
+                            string modifedSearchCriteria = "^" + arrSplitResult[1].Replace(@"*", ".*") + "$";
                             
                             matchResult = Regex.Match(currentNode.Path, modifedSearchCriteria).Success;
                         }
@@ -153,11 +153,11 @@ namespace Intel.DAL.Services.DfxHooks
                         {
                             if (arrSplitResult[1].Contains(@".")) arrSplitResult[1] = arrSplitResult[1].Replace(@".", "\\.");
 
-                            string modifedSearchCriteria = arrSplitResult[1].Replace(@"*", ".*");
+                            string modifedSearchCriteria = "^" + arrSplitResult[1].Replace(@"*", ".*") + "$";
 
-                            matchResult = Regex.Match(currentNode.Id, modifedSearchCriteria).Success;
+                            matchResult = currentNode.Id != null && Regex.Match(currentNode.Id, modifedSearchCriteria).Success;
                         }
-                        else matchResult = (currentNode.Id.ToLower() == arrSplitResult[1].ToLower());
+                        else matchResult = (currentNode.Id != null && currentNode.Id.ToLower() == arrSplitResult[1].ToLower());
                     }
                     // state
                     else
@@ -177,9 +177,9 @@ namespace Intel.DAL.Services.DfxHooks
                         if (bIsAndOperator)
                         {
                             bFinalResult &= matchResult;
-                            // Short-circuits AND: once the result is false, later terms are never
-                            // evaluated.
-                            if (!bFinalResult) top = false;
+                            // Short-circuits AND: once the result is false and no | follows,
+                            // later terms are never evaluated.
+                            if (!bFinalResult && !predicate.Contains("|")) top = false;
                         }
                         else bFinalResult |= matchResult;
                     }
@@ -198,9 +198,9 @@ namespace Intel.DAL.Services.DfxHooks
                         if (nextMatch.ToString() == "&")
                         {
                             bIsAndOperator = true;
-                            // An & after a false result stops evaluation, since nothing that
-                            // follows can make it true.
-                            if (!bFinalResult) top = false;
+                            // An & after a false result stops evaluation unless a | follows,
+                            // since only an | term can make it true again.
+                            if (!bFinalResult && !predicate.Contains("|")) top = false;
                         }
                         else 
                         {

@@ -12,7 +12,7 @@ namespace Intel.DAL.Services.DfxHooks
             new Dictionary<ELoadType, string[]>() {
                     { ELoadType.Immediate, new[] { "imm" } },
                     { ELoadType.Probemodeexit, new[] { "pmexit", "pmexitsticky", "pm" } }, 
-                    { ELoadType.Probemodeentry, new[] { "pmexit" } },
+                    { ELoadType.Probemodeentry, new[] { "pmentry" } },
                     { ELoadType.Afterboot, new[] { "afterboot" } },
                     { ELoadType.Reset, new[] { "reset" } },
                     { ELoadType.FivrExit, new[] { "fivrexit" } },

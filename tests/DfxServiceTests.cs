@@ -63,11 +63,12 @@ namespace Intel.DAL.Services.DfxHooks.Tests
         }
 
         [Fact]
-        public void GetHookByIdIgnoresCaseAndPassesOverHooksWithNoId()
+        public void HooksAreFoundByIdIgnoringCaseAndPassingOverHooksWithNoId()
         {
             _oService.Find("root.a").Id = null;
 
             Assert.Equal("root.b", _oService.GetHookById("b").Path);
+            Assert.Equal("root.a.a1 root.b", Paths(_oService.GetHooksByPredicate("_findalldown(id=b|id=A*1)")));
             Assert.Null(_oService.GetHookById("x"));
         }
 

@@ -58,6 +58,7 @@ namespace Intel.DAL.Services.DfxHooks.Tests
         public void LoadTypeDfx2ThGivesTheShortNamesAndRefusesATypeOutsideTheTable()
         {
             Assert.Equal(new[] { "pmexit", "pmexitsticky", "pm" }, Utils.LoadTypeDfx2Th(ELoadType.Probemodeexit));
+            Assert.Equal(new[] { "pmentry" }, Utils.LoadTypeDfx2Th(ELoadType.Probemodeentry));
             Assert.Throws<KeyNotFoundException>(() => Utils.LoadTypeDfx2Th((ELoadType)99));
         }
     }

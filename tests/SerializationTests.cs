@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 using static Intel.DAL.Services.DfxHooks.Tests.HookTrees;
@@ -27,6 +28,33 @@ namespace Intel.DAL.Services.DfxHooks.Tests
             Assert.Equal(ECallScopeType.AllCores, oCall.Scope);
             Assert.True(oRead.MoveToNode("root.b.abc"));
             Assert.Equal("root.b.abc", oRead.Path);
+        }
+
+        [Fact]
+        public void NullMembersOfAParameterCallAndResourceComeBackNull()
+        {
+            DfxHookComposite oTree = Build();
+            DfxParameter oNote = new DfxParameter("note", "String", "", "", "", "", 5, "RW", "", null, "", "", 6);
+            oNote.DefaultValue = (string)null;
+            oNote.Value = (string)null;
+            oNote.ReadValue = (string)null;
+            oNote.AddCall(new DfxCall());
+            At(oTree, "root.c").Current.AddParameter(oNote);
+
+            DfxParameter oRead = DfxService._DeserializeHooks(new DfxService(oTree, null).SerializeHooks("root.c")).Single().Parameters["note"];
+            Assert.Null(oRead.Value);
+            Assert.Null(oRead.DefaultValue);
+            Assert.Null(oRead.ReadValue);
+            Assert.Null(oRead.Calls.Single().Builder);
+
+            using (MemoryStream oStream = new MemoryStream())
+            {
+                DfxService._CreateFormatter().Serialize(oStream, new DfxResource { Name = "ctl" });
+                oStream.Position = 0;
+                DfxResource oResource = (DfxResource)DfxService._CreateFormatter().Deserialize(oStream);
+                Assert.Equal("ctl", oResource.Name);
+                Assert.Null(oResource.Snl);
+            }
         }
     }
 }
