@@ -1289,8 +1289,9 @@ namespace Intel.DAL.Services.DfxHooks
 
             // A null entry is a value whose text is null; the field read above already holds it.
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
-            if (info.GetValue("DefaultValue", dType) != null)
-                oParameter.DefaultValue = ((DfxValue)info.GetValue("DefaultValue", dType));
+            oTempDfxValue = ((DfxValue)info.GetValue("DefaultValue", dType));
+            if (oTempDfxValue != null)
+                oParameter.DefaultValue = oTempDfxValue;
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
             oParameter._oMaxValue = ((DfxValue)info.GetValue("_oMaxValue", dType));
@@ -1302,8 +1303,9 @@ namespace Intel.DAL.Services.DfxHooks
             oParameter._oValue = ((DfxValue)info.GetValue("_oValue", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
-            if (info.GetValue("Value", dType) != null)
-                oParameter.Value = ((DfxValue)info.GetValue("Value", dType));
+            oTempDfxValue = ((DfxValue)info.GetValue("Value", dType));
+            if (oTempDfxValue != null)
+                oParameter.Value = oTempDfxValue;
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
             oParameter._oEnableValue = ((DfxValue)info.GetValue("_oEnableValue", dType));
@@ -1312,8 +1314,9 @@ namespace Intel.DAL.Services.DfxHooks
             oParameter._oReadValue = ((DfxValue)info.GetValue("_oReadValue", dType));
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.DfxValue");
-            if (info.GetValue("ReadValue", dType) != null)
-                oParameter.ReadValue = ((DfxValue)info.GetValue("ReadValue", dType));
+            oTempDfxValue = ((DfxValue)info.GetValue("ReadValue", dType));
+            if (oTempDfxValue != null)
+                oParameter.ReadValue = oTempDfxValue;
 
             dType = Type.GetType("Intel.DAL.Services.DfxHooks.EType");
             oParameter.Type = ((EType)info.GetValue("Type", dType));
