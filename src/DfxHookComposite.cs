@@ -294,13 +294,13 @@ namespace Intel.DAL.Services.DfxHooks
         {
             get 
             {
-                var dickComps = new SerializableDictionary<string, IDfxHook>(System.StringComparer.OrdinalIgnoreCase);
+                var dictComps = new SerializableDictionary<string, IDfxHook>(System.StringComparer.OrdinalIgnoreCase);
                 foreach (DfxHookNode child in Current.ChildrenNavs)
                 {
-                    dickComps.Add(child.Name, new DfxHookComposite(child));
+                    dictComps.Add(child.Name, new DfxHookComposite(child));
                 }
 
-                return dickComps;
+                return dictComps;
             }
 
             // Setting appends the given children to the existing ones and never removes any.
@@ -333,14 +333,13 @@ namespace Intel.DAL.Services.DfxHooks
         /// </summary>
         public List<IDfxHook> GetChildrenNavs()
         {
-            List<IDfxHook> ChildrenNavs = new List<IDfxHook>();
+            List<IDfxHook> childrenNavs = new List<IDfxHook>();
             
             foreach (DfxHookNode nodeChild in Current.ChildrenNavs)
             {
-                DfxHookComposite dfxComposite = new DfxHookComposite(nodeChild);
-                ChildrenNavs.Add(dfxComposite);
+                childrenNavs.Add(new DfxHookComposite(nodeChild));
             }
-            return ChildrenNavs;
+            return childrenNavs;
         }
 
         public bool MoveToFirstChild()
@@ -391,8 +390,7 @@ namespace Intel.DAL.Services.DfxHooks
         /// </summary>
         public IDfxHook ShallowCopy()
         {
-            Object obj = this.MemberwiseClone();
-            return (IDfxHook)obj;
+            return (IDfxHook)this.MemberwiseClone();
         }
 
         public IEnumerator<IDfxHook> GetEnumerator()
@@ -425,10 +423,7 @@ namespace Intel.DAL.Services.DfxHooks
         /// </summary>
         public void Display(IDfxHook dfxHook, int indent)
         {
-            string displayInd = new string('-', indent);
-
-            var dfxChildhooknavs = dfxHook.GetChildrenNavs();
-            foreach(IDfxHook child in dfxChildhooknavs)
+            foreach(IDfxHook child in dfxHook.GetChildrenNavs())
             {
                 Display(child, indent + 1);
             }

@@ -233,7 +233,7 @@ namespace Intel.DAL.Services.DfxHooks
             {
                 _oChildren.Add(child);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw new Exception("The child with name " + child.Name + " already exist.");
             }           
