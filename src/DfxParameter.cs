@@ -66,7 +66,7 @@ namespace Intel.DAL.Services.DfxHooks
             {
                 if (_oValue.GetValue() != null && _oValue.GetValue().Contains("@"))
                 {
-                    return (this.DefaultValue as DfxValue);
+                    return this.DefaultValue;
                 }
                 else if (_oValue.GetValue() == null)
                 {
@@ -74,7 +74,7 @@ namespace Intel.DAL.Services.DfxHooks
                 }
                 else
                 { 
-                    return (DfxValue)_oValue;
+                    return _oValue;
                 }
             }
             set
@@ -87,7 +87,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             get
             {
-                return (DfxValue)_oDefaultValue.GetMe();
+                return _oDefaultValue.GetMe();
             }
             set
             {
@@ -99,7 +99,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             get
             {
-                return (DfxValue)_oEnableValue.GetMe();
+                return _oEnableValue.GetMe();
             }
             set
             {
@@ -111,7 +111,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             get
             {
-                return (DfxValue)_oMinValue.GetMe();
+                return _oMinValue.GetMe();
             }
             set
             {
@@ -123,7 +123,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             get
             {
-                return (DfxValue)_oMaxValue.GetMe();
+                return _oMaxValue.GetMe();
             }
             set
             {
@@ -135,7 +135,7 @@ namespace Intel.DAL.Services.DfxHooks
         {
             get
             {
-                return (DfxValue)_oReadValue.GetMe();
+                return _oReadValue.GetMe();
             }
             set
             {
@@ -466,14 +466,14 @@ namespace Intel.DAL.Services.DfxHooks
                     }
                     break;
                 case EType.Integer:
-                    uint valSize;
-                    valSize = (uint)this.Value;
-                    bits = new BitData(32, valSize);
+                    uint intValue;
+                    intValue = (uint)this.Value;
+                    bits = new BitData(32, intValue);
                     break;
                 case EType.Long:
-                    ulong longSize;
-                    longSize = (ulong)this.Value;
-                    bits = new BitData(64, longSize);
+                    ulong longValue;
+                    longValue = (ulong)this.Value;
+                    bits = new BitData(64, longValue);
                     break;
                 case EType.BitData:
                     bits = (BitData)this.Value;
@@ -493,34 +493,34 @@ namespace Intel.DAL.Services.DfxHooks
         private static UInt32 _ConvertToInt32(string value)
         {
             value = value.ToLower();
-            var imm = 10;
+            var nBase = 10;
 
             if(value.StartsWith("0x"))
             {
                 value = value.Substring(2);
-                imm = 16;
+                nBase = 16;
             }
-            if(imm == 10)
-                return  System .Convert.ToUInt32(value);
+            if(nBase == 10)
+                return System.Convert.ToUInt32(value);
             else
-                return Convert.ToUInt32(value, imm);
+                return Convert.ToUInt32(value, nBase);
 
         }
 
         private static UInt64 _ConvertToInt64(string value)
         {
             value = value.ToLower();
-            var imm = 10;
+            var nBase = 10;
 
             if (value.StartsWith("0x"))
             {
                 value = value.Substring(2);
-                imm = 16;
+                nBase = 16;
             }
-            if (imm == 10)
+            if (nBase == 10)
                 return System.Convert.ToUInt64(value);
             else
-                return Convert.ToUInt64(value, imm);
+                return Convert.ToUInt64(value, nBase);
         }
 
         /// <summary>
