@@ -256,7 +256,7 @@ namespace Intel.DAL.Services.DfxHooks
                                         // empty string rather than an error.
                                         _oValue = strVal;
                                     }
-                                    catch (Exception e)
+                                    catch (Exception)
                                     {
 
                                         // Any parse failure of the input or of an enum value is
@@ -316,7 +316,7 @@ namespace Intel.DAL.Services.DfxHooks
                                     }
                                     _oValue = strVal;
                                 }
-                                catch (Exception e)
+                                catch (Exception)
                                 {
 
                                     throw new Exception(String.Format("The key={0} provided as a value for the enum type parameter was not found as a valid option!!!, please don't play with me..", value.GetValue()));
@@ -392,7 +392,6 @@ namespace Intel.DAL.Services.DfxHooks
             _eEnums = new DfxParameterEnum(type, dictionaryValue);
 
 
-            this.Type = EType.Enum;
             String strLookupValue = "";
             // An empty current value is left empty and needs no validation.
             if (_oValue == "")
@@ -501,10 +500,10 @@ namespace Intel.DAL.Services.DfxHooks
                     else if (dfxParameter.Value.ToLower() == "true" | dfxParameter.Value == "1")
                         return true;
                     else
-                        throw new Exception(("Not a valid boolean value"));
+                        throw new Exception("Not a valid boolean value");
                 }
                 else
-                    throw new Exception(("The type of the parameter is not bool..."));
+                    throw new Exception("The type of the parameter is not bool...");
             else
                 throw new Exception("Can't assign Null to a boolean value");
         }
@@ -542,12 +541,11 @@ namespace Intel.DAL.Services.DfxHooks
                     }
                     else
                     {
-                        var v = Convert.ToUInt32(strPValue, nBase);
-                        return v;
+                        return Convert.ToUInt32(strPValue, nBase);
                     }
                 }
                 else
-                    throw new Exception(("The type of the parameter is not uint..."));
+                    throw new Exception("The type of the parameter is not uint...");
             }
             else
                 throw new Exception("Can't assign Null to a uint value");
@@ -584,12 +582,11 @@ namespace Intel.DAL.Services.DfxHooks
                     }
                     else
                     {
-                        var v = Convert.ToUInt64(strPValue, nBase);
-                        return v;
+                        return Convert.ToUInt64(strPValue, nBase);
                     }
                 }
                 else
-                    throw new Exception(("The type of the parameter is not long..."));
+                    throw new Exception("The type of the parameter is not long...");
             }
             else
                 throw new Exception("Can't assign Null to a long value");
@@ -610,7 +607,7 @@ namespace Intel.DAL.Services.DfxHooks
                 }
                 else
                 {
-                    throw new Exception(("The type of the parameter is not BitData..."));
+                    throw new Exception("The type of the parameter is not BitData...");
                 }
             }
             else
@@ -687,8 +684,7 @@ namespace Intel.DAL.Services.DfxHooks
             }
             else
             {
-                var v = Convert.ToUInt32(value, nBase);
-                return v;
+                return Convert.ToUInt32(value, nBase);
             }
         }
 
@@ -703,8 +699,7 @@ namespace Intel.DAL.Services.DfxHooks
             }
             // Convert.ToUInt64 with base 10 rejects a sign or surrounding whitespace that the
             // one-argument overload would accept.
-            var v = Convert.ToUInt64(value, nBase);
-            return v;
+            return Convert.ToUInt64(value, nBase);
         }
     }
 
@@ -1228,7 +1223,7 @@ namespace Intel.DAL.Services.DfxHooks
                 info.AddValue("EnableValue", oTempDfxValue, oTempDfxValue.GetType());
             }
 
-            info.AddValue("GlobalLoadPosition", oDParameter.GlobalLoadPosition, ((object)oDParameter.GlobalLoadPosition).GetType());
+            info.AddValue("GlobalLoadPosition", oDParameter.GlobalLoadPosition, typeof(EGlobalLoadPosition));
 
             info.AddValue("IsEnableParameter", oDParameter.IsEnableParameter);
 
@@ -1259,13 +1254,12 @@ namespace Intel.DAL.Services.DfxHooks
         {
             DfxParameter oParameter = (DfxParameter)obj;
             DfxValue oTempDfxValue = new DfxValue();
-            List<DfxCall> oTempDfxCalls = new List<DfxCall>();
 
             // Nothing is read back for "_oEnableValue" before "EnableValue", or for
             // "MaxValue"/"MinValue". Only the entries listed below are restored.
-            oParameter.AccessType = (EAccessType)info.GetValue("AccessType", ((object)(oParameter.AccessType)).GetType());
+            oParameter.AccessType = (EAccessType)info.GetValue("AccessType", typeof(EAccessType));
 
-            oParameter.Calls = (List<DfxCall>)info.GetValue("Calls", oTempDfxCalls.GetType());
+            oParameter.Calls = (List<DfxCall>)info.GetValue("Calls", typeof(List<DfxCall>));
 
             oParameter.Description = info.GetString("Description");
 
@@ -1273,7 +1267,7 @@ namespace Intel.DAL.Services.DfxHooks
 
             oParameter.GlobalLoadPosition = (EGlobalLoadPosition)info.GetValue("GlobalLoadPosition", dType);
 
-            oParameter.IsEnableParameter = (bool)info.GetValue("IsEnableParameter", ((object)oParameter.IsEnableParameter).GetType());
+            oParameter.IsEnableParameter = (bool)info.GetValue("IsEnableParameter", typeof(bool));
 
             oParameter.Name = info.GetString("Name");
 
@@ -1342,7 +1336,6 @@ namespace Intel.DAL.Services.DfxHooks
             
 
             info.AddValue("Type", oValue.Type);
-            Type dType = Type.GetType("System.String");
 
             if (oValue.Value != null)
             {
@@ -1553,15 +1546,13 @@ namespace Intel.DAL.Services.DfxHooks
         {
             DfxParameterEnum oEnum = (DfxParameterEnum)obj;
 
-            SerializableDictionary<String, DfxValue> Enums2 = new SerializableDictionary<String, DfxValue>(StringComparer.OrdinalIgnoreCase);
-
             var nCounter = 0;
             nCounter = (Int32)info.GetValue("Enums.Count", nCounter.GetType());
 
             Type dType = Type.GetType("Intel.DAL.Services.DfxHooks.EEnumType");
             oEnum.Type = (EEnumType)info.GetValue("Type", dType);
 
-            oEnum.Enums = (SerializableDictionary<String, DfxValue>)info.GetValue("Enums", Enums2.GetType());
+            oEnum.Enums = (SerializableDictionary<String, DfxValue>)info.GetValue("Enums", typeof(SerializableDictionary<String, DfxValue>));
             // This replaces the deserialized dictionary just fetched with an empty
             // case-insensitive one, filled below from "kvp.KeyN"/"kvp.ValueN".
             oEnum.Enums = new SerializableDictionary<String, DfxValue>(StringComparer.OrdinalIgnoreCase);
@@ -1654,7 +1645,6 @@ namespace Intel.DAL.Services.DfxHooks
         {
             // Nothing is written for a collection, and SetObjectData returns the object as handed
             // in. Its resources and defs are not carried through this surrogate.
-            var oResourceCollection = (DfxResourceCollection)obj;
         }
 
         /// <summary>
@@ -1669,13 +1659,10 @@ namespace Intel.DAL.Services.DfxHooks
         /// </returns>
         public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
         {
-            var oResource = (DfxResourceCollection)obj;
-
-            return oResource;
+            return obj;
         }
     }
     #endregion
-    // Create the HookLoad class
     [Serializable]
     internal class HookLoad
     {
